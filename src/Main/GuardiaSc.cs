@@ -56,9 +56,7 @@ namespace Prisma.Main
             attack = false;
             target = pointA;
             warn = false;
-            // endwarn is set true here, so after a restart guards chase the player until a check
-            // clears it.
-            endwarn = true;
+            endwarn = false;
             checking = false;
         }
 
