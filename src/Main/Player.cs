@@ -250,6 +250,7 @@ namespace Prisma.Main
             if(trig.gameObject.name == "Prisma")
             {
                 gameObject.GetComponent<Animator>().runtimeAnimatorController = winanim;
+                GGPrisma = true;
             }
         }
 
