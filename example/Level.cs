@@ -41,17 +41,17 @@ namespace Prisma.Example
             Box(sound, 1, true);
             var noise = sound.AddComponent<Animator>();
             noise.runtimeAnimatorController = States(("Idle", Widen(0, 0.1f, WrapMode.ClampForever)),
-                ("Walk", Widen(1.2f, 0.3f, WrapMode.Default)), ("Run", Widen(2.4f, 0.3f, WrapMode.Default)));
+                ("Walk", Widen(2, 0.3f, WrapMode.Default)), ("Run", Widen(4, 0.3f, WrapMode.Default)));
 
-            var guards = new[] { Guard(1, 0, 3.8f, -2), Guard(4, 1, -2.6f, 2.6f), Guard(7, 2.5f, 0.8f, 3.8f) };
-            Make("Puerta", 1.5f, 1, 0.6f);
-            Make("Planta", 2.2f, 4, 0.6f);
-            Make("Puerta", -0.8f, 4, 0.6f);
+            var guards = new[] { Guard(1, 0.5f, 3.8f, -2), Guard(4, 1, -2.6f, 2.6f), Guard(7, 2.5f, 0.8f, 3.8f) };
+            Make("Puerta", 0.5f, 1, 0.6f);
+            Make("Planta", 2, 4, 0.6f);
+            Make("Puerta", -0.3f, 4, 0.6f);
             Make("Planta", 0, 7, 0.6f);
             Make("Panel", 3, 1, 0.6f);
             Make("Panel", -2.6f, 4, 0.6f);
             Make("Panel", -2.6f, 7, 0.6f);
-            var cameras = new[] { Security(0.4f, 4), Security(4.2f, 7) };
+            var cameras = new[] { Security(3, 4), Security(4.2f, 7) };
             var doors = new[] { Door(4.2f, 1), Door(-3.7f, 4), Door(-3.7f, 7) };
 
             var lift = Lift(4.2f, 1, ("Up", Rise(1, 4)), ("Reset", Rise(1, 1)));
