@@ -43,8 +43,10 @@ namespace Prisma.Example
             noise.runtimeAnimatorController = States(("Idle", Widen(0, 0.1f, WrapMode.ClampForever)),
                 ("Walk", Widen(2, 0.3f, WrapMode.Default)), ("Run", Widen(4, 0.3f, WrapMode.Default)));
 
-            var guards = new[] { Guard(1, 0.5f, 3.8f, -2), Guard(4, 1, -2.6f, 2.6f), Guard(7, 2.5f, 0.8f, 3.8f) };
-            Make("Puerta", 0.5f, 1, 0.6f);
+            Guard(1, 0.5f, 3.8f, -2);
+            Guard(4, 1, -2.6f, 2.6f);
+            Guard(7, 2.5f, 0.8f, 3.8f);
+            Make("Puerta", -0.3f, 1, 0.6f);
             Make("Planta", 2, 4, 0.6f);
             Make("Puerta", -0.3f, 4, 0.6f);
             Make("Planta", 0, 7, 0.6f);
@@ -144,7 +146,7 @@ namespace Prisma.Example
             return clip;
         }
 
-        static GameObject Guard(float floor, float start, float a, float b)
+        static void Guard(float floor, float start, float a, float b)
         {
             var guard = Make("Guard", start, floor);
             guard.tag = "Enemy";
@@ -157,7 +159,6 @@ namespace Prisma.Example
             Set(guard.AddComponent<GuardiaSc>(), "pointA", Make("Point A", a, floor).transform,
                 "pointB", Make("Point B", b, floor).transform, "IPos", Make("Guard start", start, floor).transform,
                 "fx", Sounds("guard warned", "guard chasing"));
-            return guard;
         }
 
         static GameObject Security(float x, float floor)

@@ -99,7 +99,7 @@ namespace Prisma.Tests
             Assert.Equal(1, sprite.color.r);
             Assert.True(box.enabled);
 
-            Hold(3.5f, RightArrow);
+            Hold(2.7f, RightArrow);
             Press(E);
             Assert.Equal(0.5f, sprite.color.r);
             Assert.False(box.enabled);
@@ -141,8 +141,8 @@ namespace Prisma.Tests
             var guard = Find("Guard").transform;
             var guardia = Get<GuardiaSc>("Guard");
             Press(E);
-            Hold(3.5f, RightArrow);
-            Hold(1.5f);
+            Hold(2.7f, RightArrow);
+            Hold(3.2f);
             Assert.False(guardia.Warn());
             Hold(0.3f, RightArrow);
             Assert.True(guardia.Warn());
@@ -162,7 +162,7 @@ namespace Prisma.Tests
             Assert.Equal(1, GameMngr.rush);
             x = guard.position.x;
             Hold(0.5f);
-            Assert.Equal(0.5f, Math.Abs(guard.position.x - x), 1);
+            Assert.Equal(x + 0.5f, guard.position.x, 1);
         }
 
         [Fact]
@@ -202,6 +202,7 @@ namespace Prisma.Tests
 
             Hold(0.6f, RightArrow);
             Hold(0.6f, LeftArrow);
+            Assert.Equal("alarm", Get<AudioSource>("Camera").clip.name);
             Hold(3.9f);
             Assert.All(cameras, c => Assert.False(c.RAlarm()));
             Assert.Equal(1, GameMngr.rush);

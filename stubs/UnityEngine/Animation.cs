@@ -27,7 +27,7 @@ namespace UnityEngine
 
         internal float end => timeEnd;
 
-        public float Evaluate(float time) =>
+        internal float Evaluate(float time) =>
             time <= timeStart ? valueStart : time >= timeEnd ? valueEnd :
             valueStart + (valueEnd - valueStart) * (time - timeStart) / (timeEnd - timeStart);
     }
@@ -39,7 +39,7 @@ namespace UnityEngine
 
         public WrapMode wrapMode { get; set; }
 
-        public float length => events.Select(e => e.time).Concat(curves.Select(c => c.curve.end)).DefaultIfEmpty(0).Max();
+        internal float length => events.Select(e => e.time).Concat(curves.Select(c => c.curve.end)).DefaultIfEmpty(0).Max();
 
         public void AddEvent(AnimationEvent evt) => events.Add(evt);
 

@@ -50,7 +50,7 @@ namespace UnityEngine
     }
 
     /// <summary>ToString is the stand-in renderer: what a player sees or hears of the component.</summary>
-    public class Component : Object
+    public class Component
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
