@@ -75,7 +75,7 @@ namespace Prisma.Example
             Set(pad, "door", doors, "pad", panel, "wave", wave, "hwave", hwave,
                 "clips", Sounds("fail", "success", "panel open 1", "panel open 2", "panel open 3"),
                 "waves", new[] { "sine", "square", "saw" }.Select(n => new Texture { name = n }).ToArray());
-            Set(player, "movspeed", 1f, "sanim", noise, "fx", Sounds("death"), "mngr", manager,
+            Set(player, "movspeed", 0.5f, "sanim", noise, "fx", Sounds("death"), "mngr", manager,
                 "cameras", cameras, "playeranim", States(("Idle", Clip())),
                 "winanim", States(("Escape", Clip(("Prismarob", 0), ("WindowBr", 1), ("StopMusic", 2), ("Victory", 3), ("Credits", 4)))),
                 "prisma", prisma, "victory", Sounds("prism taken", "window broken"),

@@ -172,7 +172,8 @@ namespace Prisma
         }
         /// <summary>
         /// Input runs in OnGUI, which can run several times a frame. Held arrows repeat while the
-        /// pad is closed; with the pad open only presses count, so one press moves one step.
+        /// pad is closed; with the pad open only presses count, and only in the one Repaint call
+        /// of the frame, so one press moves one step.
         /// </summary>
         void OnGUI()
         {
@@ -205,7 +206,7 @@ namespace Prisma
 
                 }
             }
-            else if (Pad.padact)
+            else if (Pad.padact && Event.current.type == EventType.Repaint)
             {
                 if (Input.GetKeyDown(KeyCode.LeftArrow) && onLeft != null)
                 {
@@ -232,13 +233,13 @@ namespace Prisma
 
                 }
             }
-            if (Input.GetKeyDown(KeyCode.D) && onD != null)
+            if (Input.GetKeyDown(KeyCode.D) && onD != null && Event.current.type == EventType.Repaint)
             {
 
                 onD();
 
             }
-            if (Input.GetKeyDown(KeyCode.S) && onS != null)
+            if (Input.GetKeyDown(KeyCode.S) && onS != null && Event.current.type == EventType.Repaint)
             {
 
                 onS();
@@ -419,23 +420,6 @@ namespace Prisma
                                     ganim[i].SetBool("Walking", false);
 
                                 }
-                                //player actions
-
-                                if (Input.GetKeyDown(KeyCode.E))
-                                {
-                                    if (player.GetComponent<Player>().RHidOK() && onHid != null)
-                                    {
-                                        onHid();
-                                    }
-                                    if(player.GetComponent<Player>().RPanel())
-                                    {
-                                        if (onPad != null)
-                                        {
-                                            onPad();
-                                        }
-                                    }
-
-                                }
 
                             }
                             else
@@ -444,11 +428,28 @@ namespace Prisma
                                 // restarts the run.
                                 ganim[i].SetBool("Walking", false);
                                 ganim[i].SetBool("Attack", true);
-                                if (Input.GetKeyDown(KeyCode.E))
+                                if (Input.GetKeyDown(KeyCode.E) && !restore)
                                 {
 
                                     StartCoroutine(Restore());
 
+                                }
+                            }
+
+                        }
+                        //player actions, once a frame; not on the E that started Restore above
+
+                        if (Input.GetKeyDown(KeyCode.E) && !restore)
+                        {
+                            if (player.GetComponent<Player>().RHidOK() && onHid != null)
+                            {
+                                onHid();
+                            }
+                            if(player.GetComponent<Player>().RPanel())
+                            {
+                                if (onPad != null)
+                                {
+                                    onPad();
                                 }
                             }
 

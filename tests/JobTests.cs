@@ -218,13 +218,13 @@ namespace Prisma.Tests
             var doors = Engine.Objects.Where(o => o.name == "Door").Select(o => o.GetComponent<Animator>()).ToArray();
             Press(E);
             Thief.position = new Vector2(-2.7f, 7);
-            // Opening the panel runs one check as well; keep it from matching by chance.
-            wave.SetInt("_ScrollXSpeed", 0);
             Press(E);
             Assert.True(Pad.padact);
             Hold(0.5f, LeftArrow);
             Assert.Equal(-2.7f, Thief.position.x);
-            Assert.Equal(new float[] { 1, 2, 3, 4, 5 }, Enumerable.Range(0, 5).Select(_ => { Press(RightArrow); return wave.GetTextureScale("_MainTex").x; }).OrderBy(v => v));
+            Assert.True(sound.isPlaying);
+            float x = wave.GetTextureScale("_MainTex").x;
+            Assert.Equal(Enumerable.Range(0, 5).Select(i => (x + i) % 5 + 1), Enumerable.Range(0, 5).Select(_ => { Press(RightArrow); return wave.GetTextureScale("_MainTex").x; }));
             Assert.Equal(new float[] { 1, 2, 3, 4, 5 }, Enumerable.Range(0, 5).Select(_ => { Press(DownArrow); return wave.GetTextureScale("_MainTex").y; }).OrderBy(v => v));
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Enumerable.Range(0, 5).Select(_ => { Press(S); return wave.GetInt("_ScrollXSpeed"); }).OrderBy(v => v));
             if (wave.GetInt("_ScrollXSpeed") == target.GetInt("_ScrollXSpeed")) Press(D);

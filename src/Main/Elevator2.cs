@@ -13,10 +13,14 @@ namespace Prisma.Main
         private void Start()
         {
 
-            // Static event: the handler stays subscribed after this object is destroyed unless
-            // removed.
+            // Static event: the handler is removed again in OnDestroy.
             GameMngr.onNextLvl += new GameMngr.OnClick(OnNextLvl);
 
+        }
+
+        private void OnDestroy()
+        {
+            GameMngr.onNextLvl -= new GameMngr.OnClick(OnNextLvl);
         }
 
         private void OnNextLvl()

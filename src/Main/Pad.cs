@@ -49,6 +49,17 @@ namespace Prisma.Main
             roof = false;
         }
 
+        void OnDestroy()
+        {
+            GameMngr.onLeft -= OnLeft;
+            GameMngr.onRight -= OnRight;
+            GameMngr.onUp -= OnUp;
+            GameMngr.onDown -= OnDown;
+            GameMngr.onD -= OnD;
+            GameMngr.onS -= OnS;
+            GameMngr.onPad -= OnPad;
+        }
+
 
         public void PadReset()
         {

@@ -63,6 +63,15 @@ namespace Prisma.Main
             prisma.SetActive(true);
         }
 
+        void OnDestroy()
+        {
+            GameMngr.onRight -= OnRight;
+            GameMngr.onLeft -= OnLeft;
+            GameMngr.onRunOn -= OnRunOn;
+            GameMngr.onRunOff -= OnRunOff;
+            GameMngr.onHid -= OnHid;
+        }
+
         /// <summary>
         /// Each press toggles hiding: it enters when a hiding spot is in range and the player isn't
         /// hidden, and otherwise always leaves, even if hidok is false.

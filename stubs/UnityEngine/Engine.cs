@@ -81,9 +81,13 @@ namespace UnityEngine
             {
                 animator.Animate();
             }
-            foreach (var script in Scripts())
+            foreach (var type in new[] { EventType.Layout, EventType.Repaint })
             {
-                Call(script, "OnGUI");
+                Event.current = new Event { type = type };
+                foreach (var script in Scripts())
+                {
+                    Call(script, "OnGUI");
+                }
             }
         }
 

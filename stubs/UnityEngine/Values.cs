@@ -132,4 +132,17 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !before.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && before.Contains(key);
     }
+
+    public enum EventType
+    {
+        Layout,
+        Repaint,
+    }
+
+    /// <summary>The GUI event that the current OnGUI call is for: a layout, then a repaint, each frame.</summary>
+    public class Event
+    {
+        public static Event current { get; internal set; }
+        public EventType type { get; internal set; }
+    }
 }
