@@ -14,13 +14,13 @@ namespace Prisma.Main
         {
 
             // Static event: the handler is removed again in OnDestroy.
-            GameMngr.onNextLvl += new GameMngr.OnClick(OnNextLvl);
+            GameMngr.onNextLvl += OnNextLvl;
 
         }
 
         private void OnDestroy()
         {
-            GameMngr.onNextLvl -= new GameMngr.OnClick(OnNextLvl);
+            GameMngr.onNextLvl -= OnNextLvl;
         }
 
         private void OnNextLvl()
