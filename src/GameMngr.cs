@@ -331,7 +331,7 @@ namespace Prisma
 
                         for (int i = 0; i < guardias.Length; i++)
                         {
-                            warn[i] = guardias[i].GetComponent<GuardiaSc>().Warn();
+                            warn[i] = guardias[i].GetComponent<GuardiaSc>().RWarn();
                             endwarn[i] = guardias[i].GetComponent<GuardiaSc>().REndWarn();
                             checking[i] = guardias[i].GetComponent<GuardiaSc>().RCheck();
                             attack[i] = guardias[i].GetComponent<GuardiaSc>().RAttack();

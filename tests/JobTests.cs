@@ -143,9 +143,9 @@ namespace Prisma.Tests
             Press(E);
             Hold(2.7f, RightArrow);
             Hold(3.2f);
-            Assert.False(guardia.Warn());
+            Assert.False(guardia.RWarn());
             Hold(0.3f, RightArrow);
-            Assert.True(guardia.Warn());
+            Assert.True(guardia.RWarn());
             Assert.True(Get<Animator>("Guard").GetBool("Warn"));
 
             Press(E);

@@ -65,7 +65,7 @@ namespace Prisma.Main
             return target;
         }
 
-        public bool Warn()
+        public bool RWarn()
         {
             return warn;
         }
