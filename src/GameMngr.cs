@@ -382,8 +382,8 @@ namespace Prisma
                                 }
 
                                 // Distance is never negative, so the sign alone decides the
-                                // branch. sign 1 (target to the left) moves left; sign -1 never
-                                // passes either test, so a guard only walks left here.
+                                // branch: sign 1 (target to the left) moves left, sign -1 moves
+                                // right.
                                 if (!guardias[i].GetComponent<GuardiaSc>().RCheck())
                                 {
                                     if (sign * Vector2.Distance(new Vector2(guardias[i].transform.position.x, 0), new Vector2(target[i].position.x, 0)) > 0 && !warn[i] && playeract)

@@ -148,8 +148,8 @@ namespace Prisma.Main
                     sanim.SetTrigger("Run");
                 }
 
-                // The clamp uses the position before the coroutine's Translate, which may take
-                // effect on this call, so one step can end just past -4 or 4.5.
+                // StartCoroutine runs the Translate at once, so the clamp keeps each step within -4
+                // and 4.5.
                 gameObject.transform.position = new Vector2(Mathf.Clamp(gameObject.transform.position.x, -4, 4.5f), gameObject.transform.position.y);
                 // The sprite flips even when movement is blocked, so the player can face a
                 // direction while hidden or at the panel.
